@@ -396,7 +396,7 @@ public class GhostBallController : MonoBehaviour
 
     //function for checking if it is possible to set cueBall position
 
-    private bool IsOnAnotherBall(Vector3 position)
+    public bool IsOnAnotherBall(Vector3 position)
     {
         bool onAnotherBall = false;
         int numberOfBallsOnTable = ballManager.ballsOnTable.Count;
@@ -412,7 +412,7 @@ public class GhostBallController : MonoBehaviour
         return onAnotherBall;
     }
 
-    private bool IsOutOfTable(Vector3 position)
+    public bool IsOutOfTable(Vector3 position)
     {
 
         if (position.x <= tableMinX + (cueRadius * 1.1f) || position.x >= tableMaxX - (cueRadius * 1.1f) || position.z <= tableMinZ + (cueRadius * 1.1f) || position.z >= tableMaxZ - (cueRadius * 1.1f))

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Ball : MonoBehaviour
+{
+    public int BallType { get; set; }
+
+    //watched until the ball is potted
+    public bool CheckIFMooving { get; set; } = true;
+
+    public bool IsMoving => GetComponent<Rigidbody>().velocity.magnitude > 0;
+}
