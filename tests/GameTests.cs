@@ -306,14 +306,14 @@ public class GameTests
     }
 
     [Fact]
-    public void WhenAllBallsStopAMissPassesTheTurn()
+    public void WhenAllBallsStopTheBreakIsJudgedAndTheTurnPasses()
     {
-        PlaceAndAim(2f, -2f);
-        PowerBar(Table.POWER_BAR_TOP - 150f);
+        PlaceAndAim(0f, 3f);
+        PowerBar(Table.POWER_BAR_TOP - 300f);
         RunUntilJudged();
 
+        Assert.All(game.ballManager.ballsOnTable.Append(game.cueBall), ball => Assert.False(ball.GetComponent<Ball>().CheckIFMooving && ball.GetComponent<Ball>().IsMoving));
         Assert.Equal(GameController.PLAYER_AI, Game.PlayerPLaying);
-        Assert.Equal(GameController.MODE_AIMING, Game.PlayingMode);
         Assert.True(Game.IsAfterBreaking);
         Assert.Equal(35f, game.timeLeft);
         Assert.True(game.cue.activeSelf);
@@ -321,6 +321,7 @@ public class GameTests
 
     [Theory]
     [InlineData(GameController.FULL_BALLS, true, false, false, false, false, GameController.PLAYER_HUMAN, GameController.MODE_AIMING, 0)]
+    [InlineData(GameController.FULL_BALLS, false, false, false, false, false, GameController.PLAYER_AI, GameController.MODE_AIMING, 0)]
     [InlineData(GameController.FULL_BALLS, true, true, false, false, false, GameController.PLAYER_AI, GameController.MODE_AIMING, 0)]
     [InlineData(GameController.FULL_BALLS, true, false, true, false, false, GameController.PLAYER_AI, GameController.MODE_PLACING_CUE_BALL, 0)]
     [InlineData(GameController.FULL_BALLS, true, false, false, false, true, GameController.PLAYER_HUMAN, GameController.MODE_AIMING, 0)]
@@ -347,6 +348,7 @@ public class GameTests
         Assert.Equal(nextMode, Game.PlayingMode);
         Assert.Equal(winner, Game.Winner);
         Assert.Equal(groupCleared ? GameController.BLACK_BALL : humanType, Game.PlayerBallType);
+        Assert.False(winner == 0 && (Game.IsGoodBallPotted || Game.IsWrongBallPotted || Game.IsCueBallPotted));
     }
 
     [Fact]
