@@ -6,13 +6,12 @@ using System.Xml.Serialization;
 using UnityEngine;
 
 // the host: builds the table, then plays one line of standard input at a time, a line an event
-string language = args.Length > 0 ? args[0] : "en";
 XMLLocalizedStringContainer strings;
 using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "stringresources.xml")))
 {
     strings = (XMLLocalizedStringContainer)new XmlSerializer(typeof(XMLLocalizedStringContainer)).Deserialize(file);
 }
-string Localized(string id) => (string)typeof(XMLLocalizedStringNode).GetField(language).GetValue(strings.xmlLocalizedStringNodes.First(node => node.id == id));
+string Localized(string id) => strings.xmlLocalizedStringNodes.First(node => node.id == id).en;
 
 Console.WriteLine(Localized("title"));
 GhostBallController game = Table.Build();

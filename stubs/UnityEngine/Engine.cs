@@ -91,12 +91,14 @@ namespace UnityEngine
             }
 
             List<SphereCollider> balls = bodies.Select(b => b.GetComponent<SphereCollider>()).Where(s => s != null).ToList();
+            List<Collider> withoutBody = Colliders().Where(c => c.GetComponent<Rigidbody>() == null).ToList();
             for (int i = 0; i < balls.Count; i++)
             {
+                Rigidbody a = balls[i].GetComponent<Rigidbody>();
                 // two balls that touch and approach exchange their velocities along the line of their centres
                 for (int j = i + 1; j < balls.Count; j++)
                 {
-                    Rigidbody a = balls[i].GetComponent<Rigidbody>(), b = balls[j].GetComponent<Rigidbody>();
+                    Rigidbody b = balls[j].GetComponent<Rigidbody>();
                     Vector3 line = balls[j].transform.position - balls[i].transform.position;
                     float approach = Vector3.Dot(a.velocity - b.velocity, line.normalized);
                     if (line.magnitude < balls[i].radius + balls[j].radius && approach > 0)
@@ -110,16 +112,15 @@ namespace UnityEngine
 
                 // a ball coming into a collider without a body: a trigger, or a contact that bounces the ball
                 // by the collider's bounciness, or lets it through when it has none
-                foreach (Collider collider in Colliders().Where(c => c.GetComponent<Rigidbody>() == null).ToList())
+                foreach (Collider collider in withoutBody)
                 {
                     Vector3 center = balls[i].transform.position;
                     bool overlaps = collider.Overlaps(center, balls[i].radius);
                     Vector3 normal = (center - collider.ClosestPoint(center)).normalized;
-                    Rigidbody body = balls[i].GetComponent<Rigidbody>();
-                    float into = Vector3.Dot(body.velocity, normal);
+                    float into = Vector3.Dot(a.velocity, normal);
                     if (overlaps && !collider.isTrigger && collider.bounciness > 0 && into < 0)
                     {
-                        body.velocity -= (1f + collider.bounciness) * into * normal;
+                        a.velocity -= (1f + collider.bounciness) * into * normal;
                     }
                     if (!overlaps)
                     {
