@@ -13,7 +13,7 @@ public class GameTests
 
     private GameController Game => game.gameController;
 
-    private static GameObject Ball(string name) => GameObject.Find(name);
+    private static GameObject BallNamed(string name) => GameObject.Find(name);
 
     // the mouse at a table point, then a frame
     private static void Mouse(float x, float z, bool pressed)
@@ -57,8 +57,8 @@ public class GameTests
 
     private void Pot(string name, string pocket)
     {
-        Ball(name).GetComponent<Rigidbody>().isKinematic = false;
-        Ball(name).transform.position = GameObject.Find(pocket).GetComponentInChildren<PocketManager>().transform.position;
+        BallNamed(name).GetComponent<Rigidbody>().isKinematic = false;
+        BallNamed(name).transform.position = GameObject.Find(pocket).GetComponentInChildren<PocketManager>().transform.position;
         Engine.Frame(Table.FRAME);
     }
 
@@ -92,7 +92,7 @@ public class GameTests
         Mouse(1f, -2f, true);
         Mouse(1f, -2f, false);
         Assert.Equal(GameController.MODE_AIMING, Game.PlayingMode);
-        Assert.False(Ball("Ball1").GetComponent<Rigidbody>().isKinematic);
+        Assert.False(BallNamed("Ball1").GetComponent<Rigidbody>().isKinematic);
         Assert.True(game.lineRenderers.activeSelf);
     }
 
@@ -101,8 +101,8 @@ public class GameTests
     {
         PlaceAndAim(0f, 3f);
 
-        Vector3 ball = Ball("Ball1").transform.position;
-        Assert.Same(Ball("Ball1"), game.objectToHit);
+        Vector3 ball = BallNamed("Ball1").transform.position;
+        Assert.Same(BallNamed("Ball1"), game.objectToHit);
         Assert.Equal(2f * Table.BALL_RADIUS, Vector3.Distance(game.collisionCenter, ball), 0.001);
         Assert.Equal(game.collisionCenter, game.cueBallLine.GetPosition(1));
         Assert.Equal(0f, Vector3.Angle(ball - game.collisionCenter, game.secondBallPath.GetPosition(1) - ball), 0.1);
@@ -133,11 +133,11 @@ public class GameTests
     {
         Game.IsBallTypesWereSet = groupsSet;
         Game.PlayerBallType = groupsSet ? GameController.FULL_BALLS : -1;
-        Ball(target).transform.position = new Vector3(1f, Table.BALL_RADIUS, 1f);
+        BallNamed(target).transform.position = new Vector3(1f, Table.BALL_RADIUS, 1f);
 
         PlaceAndAim(1f, 1f);
 
-        Assert.Same(Ball(target), game.objectToHit);
+        Assert.Same(BallNamed(target), game.objectToHit);
         Assert.Equal(wrong ? game.guideLinesColorWrongBall : game.guideLinesColor, game.secondBallPath.startColor);
     }
 
@@ -270,16 +270,16 @@ public class GameTests
         Assert.True(Game.IsBallTypesWereSet);
         Assert.True(Game.IsGoodBallPotted);
         Assert.False(Game.IsWrongBallPotted);
-        Assert.False(Ball("Ball9").GetComponent<Ball>().CheckIFMooving);
-        Assert.DoesNotContain(Ball("Ball9"), game.ballManager.stripedBalls);
-        Assert.Contains(Ball("Ball9"), game.ballManager.pottedStrippedBalls);
+        Assert.False(BallNamed("Ball9").GetComponent<Ball>().CheckIFMooving);
+        Assert.DoesNotContain(BallNamed("Ball9"), game.ballManager.stripedBalls);
+        Assert.Contains(BallNamed("Ball9"), game.ballManager.pottedStrippedBalls);
 
         // a later pot of the other group does not change them
         Pot("Ball1", "PocketMiddleLeft");
         Pot("Ball10", "PocketMiddleRight");
         Assert.Equal(GameController.STRIPED_BALLS, Game.PlayerBallType);
         Assert.True(Game.IsWrongBallPotted);
-        Assert.Contains(Ball("Ball1"), game.ballManager.pottedFullBalls);
+        Assert.Contains(BallNamed("Ball1"), game.ballManager.pottedFullBalls);
         Assert.Equal(1, game.propertiesManager.ballsPotted);
 
         Pot("CueBall", "PocketBottomLeft");
@@ -288,15 +288,15 @@ public class GameTests
         Assert.True(Game.IsBlackBallPotted);
 
         Table.Wait(1.3f);
-        Assert.Equal(GameObject.Find("PottedBalls").transform.position, Ball("Ball9").transform.position);
-        Assert.NotEqual(GameObject.Find("PottedBalls").transform.position, Ball("Ball1").transform.position);
+        Assert.Equal(GameObject.Find("PottedBalls").transform.position, BallNamed("Ball9").transform.position);
+        Assert.NotEqual(GameObject.Find("PottedBalls").transform.position, BallNamed("Ball1").transform.position);
     }
 
     [Fact]
     public void BallHittingAPocketsJawIsSlowed()
     {
         Engine.Frame(Table.FRAME);
-        Rigidbody ball = Ball("Ball1").GetComponent<Rigidbody>();
+        Rigidbody ball = BallNamed("Ball1").GetComponent<Rigidbody>();
         ball.isKinematic = false;
         ball.transform.position = new Vector3(-2.74f, Table.BALL_RADIUS, 0f);
         ball.velocity = new Vector3(-1f, 0f, 0f);
