@@ -65,13 +65,13 @@ void PrintState()
 {
     string[] modes = { "game over", "aiming", "placing the cue ball", "shooting" };
     string[] types = { "none", "cue", "full", "striped", "black" };
-    string player = gameController.PlayerPLaying == GameController.PLAYER_HUMAN ? "you" : "computer";
+    string player = gameController.PlayerPlaying == GameController.PLAYER_HUMAN ? "you" : "computer";
     Vector3 cueBall = game.cueBall.transform.position;
     string lines = !game.lineRenderers.activeSelf ? "hidden" : game.cueBallLine.startColor.Equals(game.guideLinesColorWrongBall) ? "wrong ball" : "shown";
     string state = $"{player}: {modes[Math.Max(gameController.PlayingMode, 0)]} | cue ball {cueBall.x:F2} {cueBall.z:F2}"
         + $" | aim {(game.objectToHit != null ? game.objectToHit.name : "-")}, ghost ball {game.collisionCenter.x:F2} {game.collisionCenter.z:F2}, lines {lines}"
         + $" | you {types[gameController.PlayerBallType + 1]}, computer {types[gameController.AIBallType + 1]}"
-        + $" | potted: you {game.propertiesManager.ballsPotted}, full {game.ballManager.pottedFullBalls.Count}, striped {game.ballManager.pottedStrippedBalls.Count}"
+        + $" | potted: you {game.propertiesManager.ballsPotted}, full {game.ballManager.pottedFullBalls.Count}, striped {game.ballManager.pottedStripedBalls.Count}"
         + $" | time {Math.Max(game.timeLeft, 0f):F1}";
     if (gameController.Winner != 0)
     {

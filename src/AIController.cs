@@ -28,7 +28,7 @@ public class AIController : MonoBehaviour
         foreach (GameObject ball in balls)
         {
             //never a potted ball
-            if (!ball.GetComponent<Ball>().CheckIFMooving)
+            if (!ball.GetComponent<Ball>().CheckIfMoving)
             {
                 continue;
             }

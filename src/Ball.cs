@@ -5,7 +5,7 @@ public class Ball : MonoBehaviour
     public int BallType { get; set; }
 
     //watched until the ball is potted
-    public bool CheckIFMooving { get; set; } = true;
+    public bool CheckIfMoving { get; set; } = true;
 
     public bool IsMoving => GetComponent<Rigidbody>().velocity.magnitude > 0;
 }

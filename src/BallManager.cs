@@ -11,7 +11,7 @@ public class BallManager : MonoBehaviour
     public List<GameObject> blackBall = new List<GameObject>();
     public List<GameObject> ballsWithoutBlack = new List<GameObject>();
 
-    public List<GameObject> pottedStrippedBalls = new List<GameObject>();
+    public List<GameObject> pottedStripedBalls = new List<GameObject>();
     public List<GameObject> pottedFullBalls = new List<GameObject>();
 
     void Start()

@@ -11,7 +11,7 @@ public class CollisionController : MonoBehaviour
     public Vector3 b1Path;
     public Vector3 b2Path;
 
-    public void CallculatePath()
+    public void CalculatePath()
     {
         Vector3 ghostBall = ghostBallController.collisionCenter;
         b2Path = (ghostBallController.raycastHit.transform.position - ghostBall).normalized;

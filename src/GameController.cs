@@ -24,7 +24,7 @@ public class GameController : MonoBehaviour
 
     // -1 while no game runs
     public int PlayingMode { get; set; } = -1;
-    public int PlayerPLaying { get; set; }
+    public int PlayerPlaying { get; set; }
 
     // no ball type before the groups are set
     public int PlayerBallType { get; set; } = -1;
@@ -45,7 +45,7 @@ public class GameController : MonoBehaviour
         screen = screenInGame;
 
         //the human breaks with the cue ball in hand
-        PlayerPLaying = PLAYER_HUMAN;
+        PlayerPlaying = PLAYER_HUMAN;
         PlayingMode = MODE_PLACING_CUE_BALL;
         ghostBallController.InitGame();
     }
@@ -79,19 +79,19 @@ public class GameController : MonoBehaviour
     private bool IsMoving(GameObject ball)
     {
         Ball ballClass = ball.GetComponent<Ball>();
-        return ballClass.CheckIFMooving && ballClass.IsMoving;
+        return ballClass.CheckIfMoving && ballClass.IsMoving;
     }
 
     //all balls stopped: who plays next
     private void JudgeShot()
     {
-        int otherPlayer = PlayerPLaying == PLAYER_HUMAN ? PLAYER_AI : PLAYER_HUMAN;
-        int shooterBallType = PlayerPLaying == PLAYER_HUMAN ? PlayerBallType : AIBallType;
+        int otherPlayer = PlayerPlaying == PLAYER_HUMAN ? PLAYER_AI : PLAYER_HUMAN;
+        int shooterBallType = PlayerPlaying == PLAYER_HUMAN ? PlayerBallType : AIBallType;
 
         if (IsBlackBallPotted)
         {
             PlayingMode = -1;
-            Winner = shooterBallType == BLACK_BALL && !IsCueBallPotted ? PlayerPLaying : otherPlayer;
+            Winner = shooterBallType == BLACK_BALL && !IsCueBallPotted ? PlayerPlaying : otherPlayer;
             return;
         }
 
@@ -107,14 +107,14 @@ public class GameController : MonoBehaviour
 
         if (IsCueBallPotted)
         {
-            PlayerPLaying = otherPlayer;
+            PlayerPlaying = otherPlayer;
             PlayingMode = MODE_PLACING_CUE_BALL;
         }
         else
         {
             if (!IsGoodBallPotted || IsWrongBallPotted)
             {
-                PlayerPLaying = otherPlayer;
+                PlayerPlaying = otherPlayer;
             }
             PlayingMode = MODE_AIMING;
         }

@@ -186,7 +186,7 @@ public class GhostBallController : MonoBehaviour
         {
             if (gameController.PlayingMode != -1)
             {
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
                 {
                     if (gameController.PlayingMode == GameController.MODE_AIMING || gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
                     {
@@ -209,7 +209,7 @@ public class GhostBallController : MonoBehaviour
                             lineRenderers.SetActive(false);
                             lockUpdate = false;
                             powerCue.transform.position = new Vector2(powerCue.transform.position.x, powerCueY);
-                            gameController.PlayerPLaying = GameController.PLAYER_AI;
+                            gameController.PlayerPlaying = GameController.PLAYER_AI;
                             gameController.PlayingMode = GameController.MODE_PLACING_CUE_BALL;
                         }
                     }
@@ -217,7 +217,7 @@ public class GhostBallController : MonoBehaviour
 
 
                 //SET CUE DIRECTION AT START OF THE GAME
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING && !lockUpdate)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING && !lockUpdate)
                 {
                     // Capture the finger later so you can calculate the angle
 
@@ -253,7 +253,7 @@ public class GhostBallController : MonoBehaviour
 
 
                 //SET CUEBALL POSITION IN HAND AT START OF THE GAME
-                else if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
+                else if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
                 {
                     if (cueBallRigidBody.velocity.magnitude > 0)
                         cueBallRigidBody.velocity = Vector3.zero;
@@ -284,7 +284,7 @@ public class GhostBallController : MonoBehaviour
 
                 //SET CUEBALL POSITION IN HAND AT START OF THE GAME - ai
 
-                else if (gameController.PlayerPLaying == GameController.PLAYER_AI && gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
+                else if (gameController.PlayerPlaying == GameController.PLAYER_AI && gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
                 {
                     if (!lerp)
                     {
@@ -318,7 +318,7 @@ public class GhostBallController : MonoBehaviour
                     }
                 }
                 //TURN CUE TO THE GHOSTBALL POSITION 
-                else if (gameController.PlayerPLaying == GameController.PLAYER_AI && gameController.PlayingMode == GameController.MODE_AIMING)
+                else if (gameController.PlayerPlaying == GameController.PLAYER_AI && gameController.PlayingMode == GameController.MODE_AIMING)
                 {
                     if (!lerp || getGhostBall)
                     {
@@ -427,14 +427,14 @@ public class GhostBallController : MonoBehaviour
 
     public void OnPowerbarDown()
     {
-        if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
+        if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
         {
             lockUpdate = true;
         }
     }
     public void OnPowerbarUp()
     {
-        if (Input.mousePosition.y < powerCueY && gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
+        if (Input.mousePosition.y < powerCueY && gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
         {
 
             powerCue.transform.position = new Vector2(powerCue.transform.position.x, powerCueY);
@@ -451,7 +451,7 @@ public class GhostBallController : MonoBehaviour
 
     public void OnPowerBarDrag()
     {
-        if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
+        if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
         {
             if (rectPowerCue.position.y <= powerCueY)
             {
@@ -551,7 +551,7 @@ public class GhostBallController : MonoBehaviour
         cue.SetActive(false);
 
         lineRenderers.SetActive(false);
-        if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+        if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
             powerCue.transform.position = new Vector2(powerCue.transform.position.x, powerCueY);
 
         cueBall.GetComponent<Rigidbody>().AddForce(force, ForceMode.Impulse);
@@ -596,7 +596,7 @@ public class GhostBallController : MonoBehaviour
             {
                 //execute the following ONLY if it's players turn
                 //should only change when player GoodBall is not nul - can be set in the gameController after the first shoot in the game
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
                 {
                     objectToHit = raycastHit.transform.gameObject;
                     if (gameController.IsBallTypesWereSet)
@@ -629,15 +629,15 @@ public class GhostBallController : MonoBehaviour
                 // The force is in the direction between the points where collision occurs
                 force = distance.normalized * forceMagnitude;
 
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
                 {
-                    collisionController.CallculatePath();
+                    collisionController.CalculatePath();
                 }
                 cueBallReboundLine = new Ray(collisionCenter, collisionController.b1Path);
                 collidedBallLine = new Ray(raycastHit.transform.position, collisionController.b2Path);
                 //only render the lines if is the players turn, not AI
 
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
                 {
 
 
@@ -699,7 +699,7 @@ public class GhostBallController : MonoBehaviour
 
                 //execute the following ONLY if it's players turn
 
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
                 {
 
                     objectToHit = raycastHit.transform.gameObject;
@@ -714,7 +714,7 @@ public class GhostBallController : MonoBehaviour
 
 
                 //only render the lines if is the players turn, not AI
-                if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
+                if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
                 {
                     cueBallLine.SetPosition(0, cueBall.transform.position);
                     cueBallLine.SetPosition(1, collisionCenter);
@@ -756,7 +756,7 @@ public class GhostBallController : MonoBehaviour
     {
 
         //draw the lines only if it's player turn
-        if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
+        if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_AIMING)
         {
             if (raycastHit.transform != null)
             {

@@ -8,7 +8,7 @@ public class HandScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
+        if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN && gameController.PlayingMode == GameController.MODE_PLACING_CUE_BALL)
         {
             Vector3 temp = cueBall.transform.position;
             temp.y = 2f;

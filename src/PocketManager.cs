@@ -11,12 +11,12 @@ public class PocketManager : MonoBehaviour {
     public PropertiesManager propertiesManager;
 
     private string parentName;
-    private Vector3 ballNewPostion;
+    private Vector3 ballNewPosition;
 
     void Start()
     {
         parentName = transform.parent.gameObject.name;
-        ballNewPostion = pottedBallsPosition.transform.position;
+        ballNewPosition = pottedBallsPosition.transform.position;
     }
 
 
@@ -43,7 +43,7 @@ public class PocketManager : MonoBehaviour {
             if (ballClass.BallType != GameController.CUE_BALL)
             {
                 //whick player is playing            
-                if (gameController.PlayerPLaying == GameController.PLAYER_AI)
+                if (gameController.PlayerPlaying == GameController.PLAYER_AI)
                 {
                     if (gameController.AIBallType == ballClass.BallType)
                     {
@@ -54,7 +54,7 @@ public class PocketManager : MonoBehaviour {
                         gameController.IsWrongBallPotted = true;
                     }                    
                 }
-                else if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+                else if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
                 {
                     if (gameController.PlayerBallType == ballClass.BallType)
                     {
@@ -65,11 +65,11 @@ public class PocketManager : MonoBehaviour {
                     }
 
                 }
-                ballClass.CheckIFMooving = false;
+                ballClass.CheckIfMoving = false;
             }
 
             //which player is playing
-            if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+            if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
             {
                 //count potted balls only for player 
                 if ( gameController.PlayerBallType == ballClass.BallType)
@@ -84,12 +84,12 @@ public class PocketManager : MonoBehaviour {
                 gameController.IsAfterBreaking && ballClass.BallType != GameController.BLACK_BALL)
             {
                 //which player is playing
-                if (gameController.PlayerPLaying == GameController.PLAYER_AI)
+                if (gameController.PlayerPlaying == GameController.PLAYER_AI)
                 {
                     //is AIplayer
                     gameController.SetBallTypes(ballClass.BallType, GetSecondBallType(ballClass.BallType));
                 }
-                else if (gameController.PlayerPLaying == GameController.PLAYER_HUMAN)
+                else if (gameController.PlayerPlaying == GameController.PLAYER_HUMAN)
                 {
                     //is human player
                     gameController.SetBallTypes(GetSecondBallType(ballClass.BallType), ballClass.BallType);
@@ -134,7 +134,7 @@ public class PocketManager : MonoBehaviour {
                 {
                     RemoveBallFromTable(ballManager.stripedBalls, ball);
                 }
-                ballManager.pottedStrippedBalls.Add(ball);
+                ballManager.pottedStripedBalls.Add(ball);
             }
 
             //check if full
@@ -180,7 +180,7 @@ public class PocketManager : MonoBehaviour {
         collider.GetComponent<Rigidbody>().velocity = Vector3.zero;
 
         //move it behinde the wall
-        collider.transform.position = ballNewPostion;
+        collider.transform.position = ballNewPosition;
 
     }
 

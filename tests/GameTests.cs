@@ -68,7 +68,7 @@ public class GameTests
         Engine.Frame(Table.FRAME);
 
         Assert.Equal(GameController.screenInGame, Game.screen);
-        Assert.Equal(GameController.PLAYER_HUMAN, Game.PlayerPLaying);
+        Assert.Equal(GameController.PLAYER_HUMAN, Game.PlayerPlaying);
         Assert.Equal(GameController.MODE_PLACING_CUE_BALL, Game.PlayingMode);
         Assert.Equal(35f, game.timerTime);
         Assert.Equal(35f - Table.FRAME, game.timeLeft, 0.001);
@@ -193,7 +193,7 @@ public class GameTests
         Assert.Equal(0.5f, game.timerImage.color.g, 0.01);
 
         Table.Wait(8.8f);
-        Assert.Equal(GameController.PLAYER_AI, Game.PlayerPLaying);
+        Assert.Equal(GameController.PLAYER_AI, Game.PlayerPlaying);
         Assert.Equal(1f, game.timerImage.fillAmount);
     }
 
@@ -205,7 +205,7 @@ public class GameTests
         Engine.Frame(Table.FRAME);
         Game.IsBallTypesWereSet = groupsSet;
         Game.AIBallType = groupsSet ? GameController.STRIPED_BALLS : -1;
-        Game.PlayerPLaying = GameController.PLAYER_AI;
+        Game.PlayerPlaying = GameController.PLAYER_AI;
         Engine.Frame(Table.FRAME);
         Engine.Frame(Table.FRAME);
 
@@ -223,8 +223,8 @@ public class GameTests
     {
         Engine.Frame(Table.FRAME);
         GameObject straightest = game.aiController.GetGhostBall(game.ballManager.ballsWithoutBlack).BallOn;
-        straightest.GetComponent<Ball>().CheckIFMooving = false;
-        Game.PlayerPLaying = GameController.PLAYER_AI;
+        straightest.GetComponent<Ball>().CheckIfMoving = false;
+        Game.PlayerPlaying = GameController.PLAYER_AI;
         Game.PlayingMode = GameController.MODE_AIMING;
         Engine.Frame(Table.FRAME);
 
@@ -237,7 +237,7 @@ public class GameTests
     {
         Engine.Frame(Table.FRAME);
         GhostBall shot = game.aiController.GetGhostBall(game.ballManager.ballsWithoutBlack);
-        Game.PlayerPLaying = GameController.PLAYER_AI;
+        Game.PlayerPlaying = GameController.PLAYER_AI;
         Game.PlayingMode = GameController.MODE_AIMING;
         Table.Wait(0.8f);
         float turning = game.cueDegree;
@@ -270,9 +270,9 @@ public class GameTests
         Assert.True(Game.IsBallTypesWereSet);
         Assert.True(Game.IsGoodBallPotted);
         Assert.False(Game.IsWrongBallPotted);
-        Assert.False(BallNamed("Ball9").GetComponent<Ball>().CheckIFMooving);
+        Assert.False(BallNamed("Ball9").GetComponent<Ball>().CheckIfMoving);
         Assert.DoesNotContain(BallNamed("Ball9"), game.ballManager.stripedBalls);
-        Assert.Contains(BallNamed("Ball9"), game.ballManager.pottedStrippedBalls);
+        Assert.Contains(BallNamed("Ball9"), game.ballManager.pottedStripedBalls);
 
         // a later pot of the other group does not change them
         Pot("Ball1", "PocketMiddleLeft");
@@ -312,8 +312,8 @@ public class GameTests
         PowerBar(Table.POWER_BAR_TOP - 300f);
         RunUntilJudged();
 
-        Assert.All(game.ballManager.ballsOnTable.Append(game.cueBall), ball => Assert.False(ball.GetComponent<Ball>().CheckIFMooving && ball.GetComponent<Ball>().IsMoving));
-        Assert.Equal(GameController.PLAYER_AI, Game.PlayerPLaying);
+        Assert.All(game.ballManager.ballsOnTable.Append(game.cueBall), ball => Assert.False(ball.GetComponent<Ball>().CheckIfMoving && ball.GetComponent<Ball>().IsMoving));
+        Assert.Equal(GameController.PLAYER_AI, Game.PlayerPlaying);
         Assert.True(Game.IsAfterBreaking);
         Assert.Equal(35f, game.timeLeft);
         Assert.True(game.cue.activeSelf);
@@ -344,7 +344,7 @@ public class GameTests
         Game.PlayingMode = GameController.MODE_SHOOTING;
         Engine.Frame(Table.FRAME);
 
-        Assert.Equal(nextPlayer, Game.PlayerPLaying);
+        Assert.Equal(nextPlayer, Game.PlayerPlaying);
         Assert.Equal(nextMode, Game.PlayingMode);
         Assert.Equal(winner, Game.Winner);
         Assert.Equal(groupCleared ? GameController.BLACK_BALL : humanType, Game.PlayerBallType);
