@@ -240,7 +240,7 @@ public class GhostBallController : MonoBehaviour
                         toTouch -= cueBall.transform.position;
 
                         // Calculate the angle we need to spin it by
-                        cueDegree = prevCueDegree + SignedAngle2(fromTouch, toTouch, Vector3.up);
+                        cueDegree = prevCueDegree + SignedAngle(fromTouch, toTouch, Vector3.up);
                         SetGhostBallPosition();
                     }
 
@@ -257,18 +257,16 @@ public class GhostBallController : MonoBehaviour
                 {
                     if (cueBallRigidBody.velocity.magnitude > 0)
                         cueBallRigidBody.velocity = Vector3.zero;
-                    Vector3 tempVector = new Vector3(cam.ScreenToWorldPoint(Input.mousePosition).x, cueBall.transform.position.y, cam.ScreenToWorldPoint(Input.mousePosition).z);
-                    if (Input.GetMouseButton(0) && !IsOutOfTable(cam.ScreenToWorldPoint(Input.mousePosition)) && !IsOnAnotherBall(tempVector))
+                    Vector3 touchPosition = new Vector3(cam.ScreenToWorldPoint(Input.mousePosition).x, cueBall.transform.position.y, cam.ScreenToWorldPoint(Input.mousePosition).z);
+                    if (Input.GetMouseButton(0) && !IsOutOfTable(cam.ScreenToWorldPoint(Input.mousePosition)) && !IsOnAnotherBall(touchPosition))
                     {
 
 
-                        Vector3 tempVector2 = (cam.ScreenToWorldPoint(Input.mousePosition));
-                        tempVector2.y = cueBall.transform.position.y;
-                        cueBall.transform.position = tempVector2;
+                        cueBall.transform.position = touchPosition;
                         cueBallRigidBody.velocity = Vector3.zero;
                         lockUpdate = true;
                     }
-                    else if (Input.GetMouseButtonUp(0) && !IsOutOfTable(cam.ScreenToWorldPoint(Input.mousePosition)) && !IsOnAnotherBall(tempVector))
+                    else if (Input.GetMouseButtonUp(0) && !IsOutOfTable(cam.ScreenToWorldPoint(Input.mousePosition)) && !IsOnAnotherBall(touchPosition))
                     {
 
                         gameController.PlayingMode = GameController.MODE_AIMING;
@@ -370,7 +368,7 @@ public class GhostBallController : MonoBehaviour
                         //the vector between the target and the cueBall
                         direction = targetPosition - cueBall.transform.position;
 
-                        AICueAngle = SignedAngle(ballToTarget, ballToGhost, Vector3.up);
+                        AICueAngle = Angle360(ballToTarget, ballToGhost, Vector3.up);
 
                         prevAngle = cueDegree;
                         lerp = true;
@@ -461,17 +459,17 @@ public class GhostBallController : MonoBehaviour
                         return;
 
 
-                    float voHight = powerCueY - Input.mousePosition.y;
-                    float newCuePosY = powerCueY - voHight;
-                    float fillBarValue = voHight / powerCueMaxY;
-                    float cueVCallOffset = fillBarValue * (8f * cueRadius);
+                    float dragHeight = powerCueY - Input.mousePosition.y;
+                    float newCuePosY = powerCueY - dragHeight;
+                    float fillBarValue = dragHeight / powerCueMaxY;
+                    float cuePullOffset = fillBarValue * (8f * cueRadius);
                     forceMagnitude = 5f + propertiesManager.cueForce[propertiesManager.GetCueIndex()] / 10 * 1.5f;
                     forceMagnitude *= fillBarValue;
 
 
 
                     rectPowerCue.position = new Vector2(rectPowerCue.position.x, newCuePosY);
-                    cue.transform.position = cueBall.transform.position - (cueRadius + cueVCallOffset) * (cueBallGuideLine.direction.normalized);
+                    cue.transform.position = cueBall.transform.position - (cueRadius + cuePullOffset) * (cueBallGuideLine.direction.normalized);
 
 
                 }
@@ -518,14 +516,14 @@ public class GhostBallController : MonoBehaviour
 
 
 
-    public static float SignedAngle2(Vector3 from, Vector3 to, Vector3 normal)
+    public static float SignedAngle(Vector3 from, Vector3 to, Vector3 normal)
     {
         float angle = Vector3.Angle(from, to);
         float sign = Mathf.Sign(Vector3.Dot(normal, Vector3.Cross(from, to)));
         return angle * sign;
     }
 
-    public static float SignedAngle(Vector3 from, Vector3 to, Vector3 normal)
+    public static float Angle360(Vector3 from, Vector3 to, Vector3 normal)
     {
         float angle = Vector3.Angle(from, to);
         float sign = Mathf.Sign(Vector3.Dot(normal, Vector3.Cross(from, to)));
