@@ -94,10 +94,6 @@ public class GhostBallController : MonoBehaviour
     #endregion
     public Camera cam;
 
-    public GhostBallController()
-    {
-    }
-
     public SpriteRenderer CueGraphics { get => cueGraphics; set => cueGraphics = value; }
 
     public void Start()
@@ -361,9 +357,7 @@ public class GhostBallController : MonoBehaviour
                             ballToTarget = targetPosition - cueBall.transform.position;
                         }
 
-                        Vector3 ballToGhost;
-
-                        ballToGhost = aiGhostBall.Position - cueBall.transform.position;
+                        Vector3 ballToGhost = aiGhostBall.Position - cueBall.transform.position;
 
                         //the vector between the target and the cueBall
                         direction = targetPosition - cueBall.transform.position;

@@ -1,9 +1,5 @@
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
-using UnityEngine;
-using System.Xml;
 using System.Xml.Serialization;
-using System.Xml.Schema;
 
 [XmlRoot("stringresources")]
 public class XMLLocalizedStringContainer
