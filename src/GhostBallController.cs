@@ -254,7 +254,7 @@ public class GhostBallController : MonoBehaviour
                     if (cueBallRigidBody.velocity.magnitude > 0)
                         cueBallRigidBody.velocity = Vector3.zero;
                     Vector3 touchPosition = new Vector3(cam.ScreenToWorldPoint(Input.mousePosition).x, cueBall.transform.position.y, cam.ScreenToWorldPoint(Input.mousePosition).z);
-                    if (Input.GetMouseButton(0) && !IsOutOfTable(cam.ScreenToWorldPoint(Input.mousePosition)) && !IsOnAnotherBall(touchPosition))
+                    if (Input.GetMouseButton(0) && !IsOutOfTable(touchPosition) && !IsOnAnotherBall(touchPosition))
                     {
 
 
@@ -262,7 +262,7 @@ public class GhostBallController : MonoBehaviour
                         cueBallRigidBody.velocity = Vector3.zero;
                         lockUpdate = true;
                     }
-                    else if (Input.GetMouseButtonUp(0) && !IsOutOfTable(cam.ScreenToWorldPoint(Input.mousePosition)) && !IsOnAnotherBall(touchPosition))
+                    else if (Input.GetMouseButtonUp(0) && !IsOutOfTable(touchPosition) && !IsOnAnotherBall(touchPosition))
                     {
 
                         gameController.PlayingMode = GameController.MODE_AIMING;
